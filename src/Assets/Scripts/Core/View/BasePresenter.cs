@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace ZALDELIA
+{
+	[RequireComponent (typeof(CanvasGroup))]
+	public class BasePresenter : MonoBehaviour
+	{
+		public virtual void InitializeViews()
+		{
+		}
+	}
+}
