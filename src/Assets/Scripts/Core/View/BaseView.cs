@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
+using ZALDELIA.DuskCityCompanion;
 using UnityEngine.EventSystems;
 
 namespace ZALDELIA

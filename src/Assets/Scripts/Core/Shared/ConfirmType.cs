@@ -1,0 +1,4 @@
+namespace ZALDELIA
+{
+	public enum ConfirmType { Ok, OkCancel, YesNo, YesNoCancel }
+}

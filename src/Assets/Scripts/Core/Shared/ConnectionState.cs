@@ -1,0 +1,4 @@
+namespace ZALDELIA
+{
+	public enum ConnectionState { CONNECTED, DISCONNECTED }
+}
