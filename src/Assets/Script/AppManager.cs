@@ -61,6 +61,7 @@ namespace ZALDELIA.DuskCityCompanion
         public NPCDatabase npcDatabase;
         
         public GameType gameType;
+        public DisplayType displayType;
         public List<Sprite> backgroundSprites;
 
         private float _loginStartTime;

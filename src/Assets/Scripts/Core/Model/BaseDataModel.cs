@@ -202,7 +202,7 @@ namespace ZALDELIA
 			return tempDict;
 		}
 
-		public void Save(bool localOnly = false, bool force = false)
+		public void Save(bool localOnly = false, bool force = false, bool isNew = false)
 		{
 			if (IDErrorCheck())
 				return;
@@ -213,7 +213,7 @@ namespace ZALDELIA
 
 			if (!localOnly)
 			{
-				BasePlayfabServerManager.I.SaveData(this, force);
+				BasePlayfabServerManager.I.SaveData(this, force || isNew);
 			}	
 		}
 

@@ -18,7 +18,7 @@ namespace ZALDELIA.DuskCityCompanion
         public static MenuInstance GetMenuInstance(RectTransform parent,
                                                      string text,
                                                      System.Action<object[]> action,
-                                                     object[] args,
+                                                     object[] args = null,
                                                      bool enableInteraction = true)
         {
             MenuInstance li = PoolManager.I.GetPooler("Menu Item").Pop<MenuInstance>();

@@ -157,7 +157,7 @@ namespace ZALDELIA.DuskCityCompanion
         public static NPCInstanceListInstance GetNPCInstanceListInstance(RectTransform parent,
                                                                          NPCInstanceDataModel npcInstanceData,
                                                                          System.Action<object[]> action,
-                                                                         object[] args,
+                                                                         object[] args = null,
                                                                          bool enableInteraction = true)
         {
             NPCInstanceListInstance nili = PoolManager.I.GetPooler("NPC Instance List").Pop<NPCInstanceListInstance>();

@@ -1,0 +1,4 @@
+namespace ZALDELIA.DuskCityCompanion
+{
+	public enum GameType { PLAYER, JUDGE }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ZALDELIA.DuskCityCompanion
+{
+    public class VersionInfo : ScriptableObject
+    {
+        public string buildId;
+    }
+}

@@ -1,0 +1,5 @@
+namespace ZALDELIA.DuskCityCompanion {
+    public class SplashView : BaseView {
+    }
+
+}
