@@ -97,7 +97,7 @@ namespace ZALDELIA.DuskCityCompanion
         {
             crewIdsCD.AddListEntry(crewId);
 
-            CrewDataModel newCrewData = new CrewDataModel(crewId, playerData: this);
+            CrewDataModel newCrewData = new CrewDataModel(crewId, playerParent: this);
             newCrewData.Save(isNew: true);
 		    
             crews.Add(newCrewData);
