@@ -123,6 +123,7 @@ namespace ZALDELIA
 			if (_rawListStringValue != null)
 			{
 				_rawListStringValue.Add(entry);
+				_lastModifiedLocalTime = System.DateTime.Now;
 				BasePlayfabServerManager.I.AddEntryToList(_parentModel, this, entry);
 			}
 		}
