@@ -1,5 +1,6 @@
 using DG.Tweening;
 using Opencoding.CommandHandlerSystem;
+using PlayFab;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -65,6 +66,16 @@ namespace ZALDELIA.DuskCityCompanion
                 GeneralPresenter.I.gameTypeChoiceView.ShowHelp();
             });
 
+            MenuInstance.GetMenuInstance(menuItemsNull, "Log In", (args) => {
+                CloseMenu();
+                GeneralPresenter.I.PresentLogin();
+            });
+
+            MenuInstance.GetMenuInstance(menuItemsNull, "Create Account", (args) => {
+                CloseMenu();
+                GeneralPresenter.I.PresentCreateAccount();
+            });
+
             PostPresent();
         }
 
@@ -112,6 +123,14 @@ namespace ZALDELIA.DuskCityCompanion
                 CloseMenu();
                 GeneralPresenter.I.crewView.ShowHelp();
             });
+
+            if (PlayFabClientAPI.IsClientLoggedIn())
+            {
+                MenuInstance.GetMenuInstance(menuItemsNull, "Invite Others", (args) => {
+                    CloseMenu();
+                    GeneralPresenter.I.PresentInviteOthersScreen();
+                });
+            }
 
             PostPresent();
         }
