@@ -60,12 +60,10 @@ namespace UnityEngine
 
         public static void RunSeconds(float seconds) => RunFrames((int)Math.Round(seconds * 60));
 
-        // Keys, mouse buttons and touches take effect on the next frame.
+        // Keys and touches take effect on the next frame.
         public static void KeyDown(KeyCode key) => Input.pendingDown.Add(key);
 
         public static void KeyUp(KeyCode key) => Input.pendingUp.Add(key);
-
-        public static void MouseUp(int button) => Input.pendingMouseUp.Add(button);
 
         public static Vector2? Touch { get => Input.touch; set => Input.touch = value; }
 

@@ -7,13 +7,11 @@ namespace UniRx
 {
     public struct CollectionAddEvent<T>
     {
-        public int Index;
         public T Value;
     }
 
     public struct CollectionRemoveEvent<T>
     {
-        public int Index;
         public T Value;
     }
 
@@ -29,14 +27,14 @@ namespace UniRx
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);
-            _add.OnNext(new CollectionAddEvent<T> { Index = index, Value = item });
+            _add.OnNext(new CollectionAddEvent<T> { Value = item });
         }
 
         protected override void RemoveItem(int index)
         {
             T item = this[index];
             base.RemoveItem(index);
-            _remove.OnNext(new CollectionRemoveEvent<T> { Index = index, Value = item });
+            _remove.OnNext(new CollectionRemoveEvent<T> { Value = item });
         }
     }
 

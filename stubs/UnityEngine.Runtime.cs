@@ -73,20 +73,17 @@ namespace UnityEngine
         public Vector2 position;
     }
 
-    // Answers what the host set for this frame (Host.KeyDown, KeyUp, MouseUp, Touch).
+    // Answers what the host set for this frame (Host.KeyDown, KeyUp, Touch). There is no mouse: the console taps buttons.
     public static class Input
     {
         internal static readonly HashSet<KeyCode> pendingDown = new HashSet<KeyCode>(), pendingUp = new HashSet<KeyCode>();
-        internal static readonly HashSet<int> pendingMouseUp = new HashSet<int>();
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static readonly HashSet<int> mouseUp = new HashSet<int>();
         internal static Vector2? touch;
 
         internal static void NextFrame()
         {
             Move(pendingDown, down);
             Move(pendingUp, up);
-            Move(pendingMouseUp, mouseUp);
             held.UnionWith(down);
             held.ExceptWith(up);
         }
@@ -101,8 +98,6 @@ namespace UnityEngine
         internal static void Clear()
         {
             foreach (var set in new[] { pendingDown, pendingUp, held, down, up }) set.Clear();
-            pendingMouseUp.Clear();
-            mouseUp.Clear();
             touch = null;
         }
 
@@ -112,7 +107,7 @@ namespace UnityEngine
 
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
 
-        public static bool GetMouseButtonUp(int button) => mouseUp.Contains(button);
+        public static bool GetMouseButtonUp(int button) => false;
 
         public static int touchCount => touch.HasValue ? 1 : 0;
 
@@ -341,7 +336,7 @@ namespace UnityEngine.EventSystems
 {
     public class EventSystem
     {
-        public static EventSystem current { get; set; }
+        public static EventSystem current { get; internal set; }
 
         public GameObject currentSelectedGameObject { get; private set; }
 
