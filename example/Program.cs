@@ -7,6 +7,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using ZALDELIA.DuskCityCompanion;
 
 namespace DuskCityCompanion.Example
 {
@@ -98,23 +99,17 @@ namespace DuskCityCompanion.Example
         {
             var text = new StringBuilder("----- screen -----\n");
             var canvas = GameObject.Find("/Main Canvas");
-            if (canvas != null) Print(canvas.transform, "Main Canvas", text);
-            return text.ToString();
-        }
-
-        static void Print(Transform t, string path, StringBuilder text)
-        {
-            if (!t.gameObject.activeSelf) return;
-            foreach (var c in t.gameObject.GetComponentsInChildren<Component>().Where(c => c.gameObject == t.gameObject))
+            foreach (var c in canvas == null ? new Component[0] : canvas.GetComponentsInChildren<Component>())
             {
+                string path = c.gameObject.GetScenePath();
                 if (c is Button) text.Append("[button] ").Append(path).Append('\n');
                 else if (c is TMP_InputField field)
-                    text.Append(EventSystem.current.currentSelectedGameObject == t.gameObject ? "[input*] " : "[input]  ")
+                    text.Append(EventSystem.current.currentSelectedGameObject == c.gameObject ? "[input*] " : "[input]  ")
                         .Append(path).Append(" = ").Append(OneLine(field.text)).Append('\n');
                 else if (c is TextMeshProUGUI label)
                     text.Append("[text]   ").Append(path).Append(" = ").Append(OneLine(label.text)).Append('\n');
             }
-            foreach (Transform child in t) Print(child, path + "/" + child.name, text);
+            return text.ToString();
         }
 
         static string OneLine(string s) => s.Replace("\r\n", " | ").Replace("\n", " | ");

@@ -45,9 +45,8 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 go.SetActive(false);
-                go.transform.SetParent(null);
-                Host.roots.Remove(go);
                 go.MarkDestroyed();
+                go.transform.SetParent(null);
             }
             else if (obj is Component c)
             {
