@@ -249,6 +249,10 @@ namespace DuskCityCompanion.Tests
             Assert.StartsWith("Smooth Talk", Text("Quirk View/Rule Text"));
             Assert.False(Shown("Quirk View/Skill Value Text"));
             Assert.Equal("quirk_silver_tongue", App.CharacterData.quirkIdCD.StringValue);
+            Click("Quirk View/Change Button");
+            Click(quirks + "/Quirk List 3/Background Image");
+            Assert.StartsWith("Hardy", Text("Quirk View/Rule Text"));
+            Assert.Equal("quirk_iron_stomach", App.CharacterData.quirkIdCD.StringValue);
         }
 
         [Fact]

@@ -23,6 +23,7 @@ namespace ZALDELIA.DuskCityCompanion
 
             changeButton.onClick.SetListener(() =>
             {
+                AppManager.I.CurrentQuirkCD = AppManager.I.CharacterData.quirkIdCD;
                 GeneralPresenter.I.PresentQuirkListScreen();
             });
         }
