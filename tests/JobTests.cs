@@ -265,6 +265,7 @@ namespace DuskCityCompanion.Tests
             Click(entry + "/Select Button/Options Button");
 
             Click(entry + "/Delete Button");
+            Assert.Equal("Delete Character?", Text(ConfirmTitle));
             Click(No);
             Assert.Contains(character, App.CrewData.characters);
             Click(entry + "/Delete Button");

@@ -87,7 +87,7 @@ namespace ZALDELIA.DuskCityCompanion
 
             deleteButton.onClick.SetListener(delegate
             {
-                GeneralPresenter.I.PresentConfirmNoYes("Delete Crew?", "Are you sure you want to delete this character permanently?\r\n\r\nThis is not undoable.", delegate
+                GeneralPresenter.I.PresentConfirmNoYes("Delete Character?", "Are you sure you want to delete this character permanently?\r\n\r\nThis is not undoable.", delegate
                 {
                     ViewStackManager.I.NavigateBack();
                 }, 
