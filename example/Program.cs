@@ -54,9 +54,10 @@ namespace DuskCityCompanion.Example
                     int split = target.IndexOf(" InputField", StringComparison.Ordinal) + " InputField".Length;
                     var field = Find<TMP_InputField>(target.Substring(0, Math.Max(split, 0)).Trim());
                     if (field == null) return "No active input field in: " + target;
+                    EventSystem.current.SetSelectedGameObject(field.gameObject);
                     field.text = target.Substring(split).TrimStart();
-                    EventSystem.current.SetSelectedGameObject(null);
                     Dispatch(() => field.onDeselect.Invoke(field.text));
+                    EventSystem.current.SetSelectedGameObject(null);
                     return null;
                 case "key":
                     var keys = (words.ElementAtOrDefault(1) ?? string.Empty).Split(' ', StringSplitOptions.RemoveEmptyEntries);
