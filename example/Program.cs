@@ -21,8 +21,9 @@ namespace DuskCityCompanion.Example
             string dataPath = args.Length > 0 ? args[0]
                 : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".dusk-city-companion");
             string offlineFlag = Environment.GetEnvironmentVariable(OfflineFlagVariable);
+            bool Offline() => offlineFlag != null && File.Exists(offlineFlag);
 
-            PlayFabStandIn.ServiceUnavailable = offlineFlag != null && File.Exists(offlineFlag);
+            PlayFabStandIn.ServiceUnavailable = Offline();
             Scene.Load(dataPath);
             Host.RunSeconds(2f);
             System.Console.Write(Screen());
@@ -30,7 +31,7 @@ namespace DuskCityCompanion.Example
             string line;
             while ((line = System.Console.ReadLine()) != null && line.Trim() != "quit")
             {
-                PlayFabStandIn.ServiceUnavailable = offlineFlag != null && File.Exists(offlineFlag);
+                PlayFabStandIn.ServiceUnavailable = Offline();
                 string error = Execute(line.Trim());
                 if (error != null) System.Console.Error.WriteLine(error);
                 Host.RunSeconds(2f);
