@@ -52,8 +52,9 @@ namespace DuskCityCompanion.Example
                     return null;
                 case "type":
                     var target = words.ElementAtOrDefault(1) ?? string.Empty;
-                    int split = target.IndexOf(" InputField", StringComparison.Ordinal) + " InputField".Length;
-                    var field = Find<TMP_InputField>(target.Substring(0, Math.Max(split, 0)).Trim());
+                    int at = target.IndexOf(" InputField", StringComparison.Ordinal);
+                    int split = at < 0 ? 0 : at + " InputField".Length;
+                    var field = Find<TMP_InputField>(target.Substring(0, split).Trim());
                     if (field == null) return "No active input field in: " + target;
                     EventSystem.current.SetSelectedGameObject(field.gameObject);
                     field.text = target.Substring(split).TrimStart();
