@@ -74,7 +74,7 @@ namespace ZALDELIA.DuskCityCompanion
 			
 		}
 
-		private void FixedUpdate()
+		private void Update()
         {
             if (Input.GetKey(KeyCode.LeftControl) && Input.GetKey(KeyCode.LeftShift) && Input.GetKeyUp(KeyCode.Alpha1))
             {
@@ -222,7 +222,7 @@ namespace ZALDELIA.DuskCityCompanion
             {
                 StopCoroutine(serverConnectedCoroutine);
             }
-            serverConnectedCoroutine = StartCoroutine(CRServerConnectedHandler());
+            BasePlayfabServerManager.I.ServerConnectedCoroutine = StartCoroutine(CRServerConnectedHandler());
         }
 
         private IEnumerator CRServerConnectedHandler()
@@ -360,6 +360,7 @@ namespace ZALDELIA.DuskCityCompanion
             },
             error =>
             {                
+                GeneralPresenter.I.HideOverlay();
                 string fullerr = string.Format("Login ERROR: {0:0.00}\r\n{1}", Time.time, error.GenerateErrorReport());
                 if (_log) Debug.LogWarningFormat("{0}", fullerr);
 
@@ -380,6 +381,12 @@ namespace ZALDELIA.DuskCityCompanion
                                 "The Username or Password was incorrect. Please try again.\r\n\r\nIf this perists use <b>Forgot Password</b> to reset the password on your account.",
                                 delegate
                     {
+                        ViewStackManager.I.NavigateBack();
+                    });
+                }
+                else
+                {
+                    GeneralPresenter.I.PresentConfirmOk("Login Error", "There was an unknown error with login.", delegate {
                         ViewStackManager.I.NavigateBack();
                     });
                 }
@@ -420,8 +427,6 @@ namespace ZALDELIA.DuskCityCompanion
 
             if (I.PlayerData != null)
             {
-                I.PlayerData.crewIdsCD.AddListEntry("test");
-
                 foreach (string crewId in I.PlayerData.crewIdsCD.ListStringValue)
                 {
                     CrewDataModel newCrewData = null;

@@ -80,6 +80,8 @@ namespace ZALDELIA
                 };
                 PlayFabClientAPI.UpdateUserData(request1, new System.Action<UpdateUserDataResult>((UpdateUserDataResult req1Result) =>
                 {
+                    CorrectConnectionIssues();
+
                     // Get updated modified date from server
                     GetUserDataRequest request2 = new GetUserDataRequest() {PlayFabId = PlayFabId, Keys = new List<string>(){BaseDataModel.modifiedKey}};
                     PlayFabClientAPI.GetUserData(request2, new System.Action<GetUserDataResult>((GetUserDataResult req2Result) =>
@@ -97,6 +99,11 @@ namespace ZALDELIA
                         serverTimeAcquired = true;
                     }), new System.Action<PlayFabError>((PlayFabError request2Error) =>
                     {
+                        string updateStr = $"Get Time ERROR: {Time.time:0.00}" +
+                                           $"\r\n" +
+                                           $"{request2Error.GenerateErrorReport()}";
+                        Debug.LogWarning(updateStr);
+                        serverTimeAcquired = true;
                     }));
                 }), new System.Action<PlayFabError>((PlayFabError request1Error) =>
                 {
@@ -106,6 +113,7 @@ namespace ZALDELIA
                                        $"\r\n" +
                                        $"{request1Error.GenerateErrorReport()}";
                     Debug.LogWarning(updateStr);
+                    serverTimeAcquired = true;
                 }));
             
                 yield return new WaitUntil(()=>serverTimeAcquired);   

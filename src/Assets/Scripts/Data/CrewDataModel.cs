@@ -212,14 +212,14 @@ namespace ZALDELIA.DuskCityCompanion
                 return true;
             }
             
-            // Only when we have characters that are still populating does it come down to the NPC instances
+            // While we have characters that are still populating we are not done
             if (characterIdsCD.ListStringValue.Count > 0 && characters.Count(cdm => cdm.IsPopulating()) > 0)
             {
-                return npcInstances.Count(nidm => nidm.IsPopulating()) > 0;
+                return true;
             }
 
-            // Otherwise we should be done
-            return false;
+            // Otherwise it comes down to the NPC instances
+            return npcInstances.Count(nidm => nidm.IsPopulating()) > 0;
         }
         
        
@@ -374,6 +374,12 @@ namespace ZALDELIA.DuskCityCompanion
             foreach (CharacterDataModel characterDataModel in characters.ToArray())
             {
                 characterDataModel.DeleteLocalData();
+            }
+
+            // Delete our NPC instances
+            foreach (NPCInstanceDataModel npcInstanceDataModel in npcInstances.ToArray())
+            {
+                npcInstanceDataModel.DeleteLocalData();
             }
             
             // Save the parent.

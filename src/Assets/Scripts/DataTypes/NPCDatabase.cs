@@ -21,7 +21,7 @@ namespace ZALDELIA.DuskCityCompanion
             {
                 return null;
             }
-            return npcs.Where(ndm => ndm.id == id).First();
+            return npcs.Where(ndm => ndm.id == id).FirstOrDefault();
         }
     }
 }

@@ -21,7 +21,7 @@ namespace ZALDELIA.DuskCityCompanion
             {
                 return null;
             }
-            return quirks.Where(qdm => qdm.id == id).First();
+            return quirks.Where(qdm => qdm.id == id).FirstOrDefault();
         }
     }
 }

@@ -77,6 +77,7 @@ namespace ZALDELIA.DuskCityCompanion
 			LastModifiedLocal = modelLastModifiedLocal;
 
             crewIdsCD.UpdateFromJsonIfNeeded(forceUpdate, saveParent, playerJsonObject.crewIds.ToList());
+            displayNameCD.UpdateStringValue(playerJsonObject.displayName, false);
 		}
 
 		public override bool IsPopulating()
