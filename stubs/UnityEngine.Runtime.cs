@@ -68,9 +68,13 @@ namespace UnityEngine
 
     public enum KeyCode { Tab, Return, Escape, KeypadEnter, Alpha1, Alpha2, Alpha3, LeftShift, LeftControl }
 
+    // A touch begins on its first frame and stands still after it; no movement is told apart.
+    public enum TouchPhase { Began, Stationary }
+
     public struct Touch
     {
         public Vector2 position;
+        public TouchPhase phase;
     }
 
     // Answers what the host set for this frame (Host.KeyDown, KeyUp, Touch). There is no mouse: the console taps buttons.
@@ -79,6 +83,7 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> pendingDown = new HashSet<KeyCode>(), pendingUp = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         internal static Vector2? touch;
+        static bool touching, touchBegan;
 
         internal static void NextFrame()
         {
@@ -86,6 +91,8 @@ namespace UnityEngine
             Move(pendingUp, up);
             held.UnionWith(down);
             held.ExceptWith(up);
+            touchBegan = touch.HasValue && !touching;
+            touching = touch.HasValue;
         }
 
         static void Move<T>(HashSet<T> from, HashSet<T> to)
@@ -99,6 +106,7 @@ namespace UnityEngine
         {
             foreach (var set in new[] { pendingDown, pendingUp, held, down, up }) set.Clear();
             touch = null;
+            touching = false;
         }
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
@@ -111,7 +119,7 @@ namespace UnityEngine
 
         public static int touchCount => touch.HasValue ? 1 : 0;
 
-        public static Touch GetTouch(int index) => new Touch { position = touch.Value };
+        public static Touch GetTouch(int index) => new Touch { position = touch.Value, phase = touchBegan ? TouchPhase.Began : TouchPhase.Stationary };
     }
 
     // Kept in a file in the data folder, read back at the next start.

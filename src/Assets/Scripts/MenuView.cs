@@ -193,6 +193,7 @@ namespace ZALDELIA.DuskCityCompanion
             _seq.AppendCallback(() =>
             {
                 shiftNull.anchoredPosition = Vector2.zero;
+                menuOpenButton.gameObject.SetActive(false);
                 backgroundButton.gameObject.SetActive(true);
                 backgroundButton.CanvasGroup().alpha = 0f;
             });
@@ -244,6 +245,8 @@ namespace ZALDELIA.DuskCityCompanion
         void CloseMenu()
         {
             if (_seq != null) _seq.Kill();
+            DOTween.Kill(shiftNull);
+            DOTween.Kill(backgroundButton.CanvasGroup());
             _seq = DOTween.Sequence();
 
             shiftNull.anchoredPosition = Vector2.zero;

@@ -130,6 +130,16 @@ namespace ZALDELIA.DuskCityCompanion
         public override void Reset()
         {
             _charRemoveSubsription.Dispose();
+            if(_optionsMoveTween != null)
+            {
+                _optionsMoveTween.Kill();
+            }
+
+            if(_optionsFadeTween != null)
+            {
+                _optionsFadeTween.Kill();
+            }
+
             selectButton.RectTransform().anchoredPosition = Vector2.zero;
             optionsButton.gameObject.SetActive(true);
             optionsCloseButton.gameObject.SetActive(true);

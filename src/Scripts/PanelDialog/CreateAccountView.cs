@@ -52,7 +52,6 @@ namespace ZALDELIA.DuskCityCompanion
             }
             else
             {
-                ViewStackManager.I.NavigateBack();
                 GeneralPresenter.I.PresentConfirmOk("Incomplete", "Please fill in email, username, and password.", () => 
                 {
                     ViewStackManager.I.NavigateBack();

@@ -139,6 +139,16 @@ namespace ZALDELIA.DuskCityCompanion
 
         public override void Reset()
         {
+            if (_optionsMoveTween != null)
+            {
+                _optionsMoveTween.Kill();
+            }
+
+            if (_optionsFadeTween != null)
+            {
+                _optionsFadeTween.Kill();
+            }
+
             selectButton.RectTransform().anchoredPosition = Vector2.zero;
             optionsButton.gameObject.SetActive(true);
             optionsCloseButton.gameObject.SetActive(true);

@@ -54,13 +54,17 @@ namespace ZALDELIA.DuskCityCompanion {
                 base.Present();
                 GeneralPresenter.I.foregroundView.Present();
 
-                CreateJoinKeyResponse result = JsonUtility.FromJson<CreateJoinKeyResponse>(executeResult.FunctionResult.ToString());
+                CreateJoinKeyResponse result = executeResult.FunctionResult == null ? new CreateJoinKeyResponse { joinKey = "ERROR" } : JsonUtility.FromJson<CreateJoinKeyResponse>(executeResult.FunctionResult.ToString());
                 this.joinKeyText.text = result.joinKey;
                 ProcessPlayerNames();
 
             }, executeError => {
                 GeneralPresenter.I.HideOverlay();
-                Debug.Log("ERROR");
+                Debug.Log(executeError.GenerateErrorReport());
+                ViewStackManager.I.NavigateBack();
+                GeneralPresenter.I.PresentConfirmOk("Invite Others Error", executeError.ErrorMessage, () => {
+                    ViewStackManager.I.NavigateBack();
+                });
             });
 
         }

@@ -65,7 +65,7 @@ namespace ZALDELIA.DuskCityCompanion {
                 base.Present();
                 GeneralPresenter.I.foregroundView.Present();
 
-                AddPlayerWithJoinKeyResponse addPlayerWithJoinKeyResponse = JsonUtility.FromJson<AddPlayerWithJoinKeyResponse>(executeResult.FunctionResult.ToString());
+                AddPlayerWithJoinKeyResponse addPlayerWithJoinKeyResponse = executeResult.FunctionResult == null ? default : JsonUtility.FromJson<AddPlayerWithJoinKeyResponse>(executeResult.FunctionResult.ToString());
                 if(addPlayerWithJoinKeyResponse.result == "SUCCESS") {
 
                     string sharedGroupId = addPlayerWithJoinKeyResponse.sharedGroupId;
@@ -80,7 +80,10 @@ namespace ZALDELIA.DuskCityCompanion {
 
             }, executeError => {
                 GeneralPresenter.I.HideOverlay(); 
-                Debug.Log("ERROR");
+                Debug.Log(executeError.GenerateErrorReport());
+                GeneralPresenter.I.PresentConfirmOk("Join Crew Error", executeError.ErrorMessage, () => {
+                    ViewStackManager.I.NavigateBack();
+                });
             });
 
         }

@@ -40,8 +40,6 @@ namespace ZALDELIA.DuskCityCompanion {
                 AppManager.I.Login(usernameInputField.text, passwordInputField.text);
                 ViewStackManager.I.NavigateBack(); // Cancel login view	
             } else {
-                // Cancel login view	
-                ViewStackManager.I.NavigateBack();
                 GeneralPresenter.I.PresentConfirmOk("Incomplete", "Please fill in both username & password.", () => { // Close this confirm	
                     ViewStackManager.I.NavigateBack();
                 });

@@ -57,6 +57,14 @@ namespace ZALDELIA
                 };
             }
 
+            if(noAction == null)
+            {
+                noAction = delegate (object[] passedArgs)
+                {
+                    ViewStackManager.I.NavigateBack();
+                };
+            }
+
             titleText.text = title;
 
             if (message.Length > 2000)

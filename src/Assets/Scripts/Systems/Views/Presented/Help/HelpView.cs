@@ -106,6 +106,7 @@ namespace ZALDELIA
             if (nextFrame != null)
             {
                 nextFrame.CanvasGroup().alpha = 1f;
+                nextFrame.transform.localPosition = new Vector3(0f, nextFrame.transform.localPosition.y, nextFrame.transform.localPosition.z);
             }
 
             _prevFrame = nextFrame;
@@ -244,7 +245,7 @@ namespace ZALDELIA
 
         private void Update()
         {
-            if (Input.GetKeyDown(KeyCode.Escape) || Input.GetMouseButtonUp(0) || Input.GetMouseButtonUp(1) || Input.touchCount > 0)
+            if (Displaying && (Input.GetKeyDown(KeyCode.Escape) || Input.GetMouseButtonUp(0) || Input.GetMouseButtonUp(1) || (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began)))
             {
                 this.AdvanceFrame();
             }
