@@ -27,6 +27,7 @@ namespace DuskCityCompanion.Tests
             Restart();
 
             Assert.Equal(proxyId, App.PlayerData.id);
+            Assert.Equal(PlayerPrefs.GetString(BasePlayfabServerManager.ProxyUserName), App.PlayerData.displayNameCD.StringValue);
             var crew = Assert.Single(App.PlayerData.crews);
             Assert.Single(crew.characters);
             Assert.Single(crew.npcInstances);
@@ -83,6 +84,7 @@ namespace DuskCityCompanion.Tests
             }
             Assert.EndsWith("◆Guild 8", saved.faction8Name);
             Assert.EndsWith("◆16", saved.faction8XP);
+            Assert.Equal("No active input field in: Crew", DuskCityCompanion.Example.Program.Execute("type Crew"));
             Click(Back);
             Assert.NotNull(Entry(Crews, "Select Button/Name Text", "Harbor Rats"));
         }
@@ -399,6 +401,8 @@ namespace DuskCityCompanion.Tests
             Account("Create Account", "Create Account View", "ada", "", "ada@example.test");
             Assert.Equal("Incomplete", Text(ConfirmTitle));
             Click(Ok);
+            Assert.Equal("ada", Field("Create Account View/Frame Image/Username InputField"));
+            Click("Create Account View/Frame Image/Cancel Button");
 
             CreateAccount("ada");
             Assert.True(PlayFabClientAPI.IsClientLoggedIn());
@@ -427,6 +431,8 @@ namespace DuskCityCompanion.Tests
             LogIn("ada", "");
             Assert.Equal("Incomplete", Text(ConfirmTitle));
             Click(Ok);
+            Assert.Equal("ada", Field("Login View/Frame Image/Username InputField"));
+            Click("Login View/Frame Image/Cancel Button");
             PlayerPrefs.DeleteKey(BasePlayfabServerManager.LastServerTimePrefName);
 
             LogIn("ada", "secret1");
@@ -434,7 +440,7 @@ namespace DuskCityCompanion.Tests
             Assert.Equal(id, App.PlayerData.id);
             Assert.Equal("ada", App.PlayerData.displayNameCD.StringValue);
             Assert.NotEqual("", PlayerPrefs.GetString(BasePlayfabServerManager.LastServerTimePrefName));
-            Assert.Contains("test", App.PlayerData.crewIdsCD.ListStringValue);
+            Assert.DoesNotContain("test", App.PlayerData.crewIdsCD.ListStringValue);
             Assert.True(Shown("Game Type Choice View/Player Button"));
         }
 
@@ -491,6 +497,14 @@ namespace DuskCityCompanion.Tests
             Assert.Equal(ConnectionState.CONNECTED, BasePlayfabServerManager.I.connectionState);
             Assert.Contains("SHOULD BE RECONNECTING", Host.Logs);
             Assert.False(BasePlayfabServerManager.I.correctConnectionRunning);
+
+            PlayFabStandIn.ServiceUnavailable = true;
+            LogIn("ada", "secret1");
+            Assert.Equal(ConnectionState.DISCONNECTED, BasePlayfabServerManager.I.connectionState);
+            Click(Ok);
+            PlayFabStandIn.ServiceUnavailable = false;
+            Host.RunSeconds(3f);
+            Assert.Equal(ConnectionState.CONNECTED, BasePlayfabServerManager.I.connectionState);
         }
 
         [Fact]

@@ -96,6 +96,20 @@ namespace DuskCityCompanion.Tests
         }
 
         [Fact]
+        public void CrewDataModel_PopulatesWhileACharacterOrAnNpcInstanceDoes()
+        {
+            AddNpc();
+            var crew = App.CrewData;
+            var character = crew.AddCharacterWithId("c1");
+            Assert.False(crew.IsPopulating());
+            character.IsPopulatingSelf = true;
+            Assert.True(crew.IsPopulating());
+            character.IsPopulatingSelf = false;
+            crew.npcInstances[0].IsPopulatingSelf = true;
+            Assert.True(crew.IsPopulating());
+        }
+
+        [Fact]
         public void CharacterDataModel_NamesEachCartelAndSpecialty_AnUnknownIdIsInvalid()
         {
             NewCharacter();
