@@ -22,7 +22,7 @@ namespace ZALDELIA.DuskCityCompanion
                 insts[i].Return();
             }
 
-            var npcDatas = AppManager.I.npcDatabase.npcs.OrderBy(testNdm => testNdm.displayName).ToArray();
+            var npcDatas = AppManager.I.npcDatabase.npcs.OrderBy(ndm => ndm.displayName).ToArray();
 
             for (int i = 0; i < npcDatas.Length; i++)
             {

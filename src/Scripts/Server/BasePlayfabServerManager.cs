@@ -344,8 +344,7 @@ namespace ZALDELIA
             bool wasFailedSave = dataModel.FailedSave;
             dataModel.FailedSave = false;
 
-            var dataGroups = PlayFabClientAPI.IsClientLoggedIn();
-            if (dataGroups)
+            if (PlayFabClientAPI.IsClientLoggedIn())
             {
                 dataModel.IsAsyncSaving = true;
             
@@ -472,8 +471,7 @@ namespace ZALDELIA
             bool wasFailedSave = dataModel.FailedSave;
             dataModel.FailedSave = false;
 
-            var dataGroups = PlayFabClientAPI.IsClientLoggedIn();
-            if (dataGroups)
+            if (PlayFabClientAPI.IsClientLoggedIn())
             {
                 dataModel.IsAsyncSaving = true;
             

@@ -55,12 +55,12 @@ namespace ZALDELIA.DuskCityCompanion
 				return null;
 			}
 
-			string storyDataText = null;
+			string npcInstanceDataString = null;
 			using (StreamReader streamReader = new StreamReader (npcInstanceDataFilePath)) {
-				storyDataText = streamReader.ReadToEnd ();
+				npcInstanceDataString = streamReader.ReadToEnd ();
 			}
 
-			NPCInstanceJsonObject npcInstanceJsonObject = JsonUtility.FromJson<NPCInstanceJsonObject> (storyDataText);
+			NPCInstanceJsonObject npcInstanceJsonObject = JsonUtility.FromJson<NPCInstanceJsonObject> (npcInstanceDataString);
 			NPCInstanceDataModel npcInstanceModel = GenerateDataModelFromJson (npcInstanceJsonObject, playerParent, crewParent);
 			npcInstanceModel.StartDataUpdateLoop ();
 			return npcInstanceModel;

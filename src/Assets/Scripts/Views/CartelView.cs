@@ -177,13 +177,13 @@ namespace ZALDELIA.DuskCityCompanion
 			}
 
 			// Define drag threshold
-			float _dragThreshold;
+			float dragThreshold;
 			if(AppManager.I.displayType == DisplayType.Landscape)
             {
-				_dragThreshold = Screen.width * 0.1f;
+				dragThreshold = Screen.width * 0.1f;
 			} else
             {
-				_dragThreshold = Screen.width * 0.05f;
+				dragThreshold = Screen.width * 0.05f;
 			}
 
 			// If we had touch input calculate magnitude
@@ -215,7 +215,7 @@ namespace ZALDELIA.DuskCityCompanion
 			}
 
 			// Determine drag direction if passed threshold
-			if (_dragMagnitude > _dragThreshold && Mathf.Abs(_lastPos.x - _firstPos.x) > Mathf.Abs(_lastPos.y - _firstPos.y))
+			if (_dragMagnitude > dragThreshold && Mathf.Abs(_lastPos.x - _firstPos.x) > Mathf.Abs(_lastPos.y - _firstPos.y))
 			{
 				// Previous/Next
                 if (_lastPos.x < _firstPos.x)

@@ -62,9 +62,9 @@ namespace ZALDELIA.DuskCityCompanion
 				jsonFromFile = sr.ReadToEnd();
 			}
 			
-			PlayerJsonObject crewObject = JsonUtility.FromJson<PlayerJsonObject>(jsonFromFile);
+			PlayerJsonObject playerObject = JsonUtility.FromJson<PlayerJsonObject>(jsonFromFile);
 			
-			PlayerDataModel playerData = GenerateDataModelFromJson(crewObject);
+			PlayerDataModel playerData = GenerateDataModelFromJson(playerObject);
 			playerData.StartDataUpdateLoop();
 			
 			return playerData;
