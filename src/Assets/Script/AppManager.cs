@@ -94,7 +94,7 @@ namespace ZALDELIA.DuskCityCompanion
                 PlayerPrefs.Save();
             }
 
-            float height = (float)PlayerPrefs.GetInt("TEMPRESHEIGHT", 660);
+            float height = PlayerPrefs.GetInt("TEMPRESHEIGHT", 660);
             float width = height * (9f / 16f);
 
             int intwidth = (int)width;

@@ -23,8 +23,8 @@ namespace ZALDELIA.DuskCityCompanion
         [SerializeField] private Sprite _menuSprite;
         [SerializeField] private Sprite _closeSprite;
 
-        private DG.Tweening.Tweener _optionsMoveTween;
-        private DG.Tweening.Tweener _optionsFadeTween;
+        private Tweener _optionsMoveTween;
+        private Tweener _optionsFadeTween;
 
         private CharacterDataModel _characterData;
 

@@ -78,13 +78,13 @@ namespace ZALDELIA
                         {BaseDataModel.modifiedKey, "m"}
                     }
                 };
-                PlayFabClientAPI.UpdateUserData(request1, new System.Action<UpdateUserDataResult>((UpdateUserDataResult req1Result) =>
+                PlayFabClientAPI.UpdateUserData(request1, (req1Result) =>
                 {
                     CorrectConnectionIssues();
 
                     // Get updated modified date from server
                     GetUserDataRequest request2 = new GetUserDataRequest() {PlayFabId = PlayFabId, Keys = new List<string>(){BaseDataModel.modifiedKey}};
-                    PlayFabClientAPI.GetUserData(request2, new System.Action<GetUserDataResult>((GetUserDataResult req2Result) =>
+                    PlayFabClientAPI.GetUserData(request2, (req2Result) =>
                     {
                         if (req2Result.Data.ContainsKey(BaseDataModel.modifiedKey))
                         {
@@ -97,15 +97,15 @@ namespace ZALDELIA
                         }
 
                         serverTimeAcquired = true;
-                    }), new System.Action<PlayFabError>((PlayFabError request2Error) =>
+                    }, (request2Error) =>
                     {
                         string updateStr = $"Get Time ERROR: {Time.time:0.00}" +
                                            $"\r\n" +
                                            $"{request2Error.GenerateErrorReport()}";
                         Debug.LogWarning(updateStr);
                         serverTimeAcquired = true;
-                    }));
-                }), new System.Action<PlayFabError>((PlayFabError request1Error) =>
+                    });
+                }, (request1Error) =>
                 {
                     string updateStr = $"Save Time ERROR: {Time.time:0.00}" +
                                        $"\r\n" +
@@ -114,7 +114,7 @@ namespace ZALDELIA
                                        $"{request1Error.GenerateErrorReport()}";
                     Debug.LogWarning(updateStr);
                     serverTimeAcquired = true;
-                }));
+                });
             
                 yield return new WaitUntil(()=>serverTimeAcquired);   
             }

@@ -125,8 +125,7 @@ namespace ZALDELIA.DuskCityCompanion
 				Destroy(_spawnedCartelGO);
 			}
 
-			var id = AppManager.I.CharacterData.cartelIdCD.StringValue;
-			PresentWithID(id);
+			PresentWithID(AppManager.I.CharacterData.cartelIdCD.StringValue);
 
 			GeneralPresenter.I.foregroundView.Present();
 		}

@@ -43,8 +43,7 @@ namespace ZALDELIA.DuskCityCompanion
 
 		public void UpdateSpecialty()
 		{
-			var id = AppManager.I.CharacterData.specialtyIdCD.StringValue;
-			PresentWithID(id);
+			PresentWithID(AppManager.I.CharacterData.specialtyIdCD.StringValue);
 
 			GeneralPresenter.I.foregroundView.Present();
 		}

@@ -80,8 +80,7 @@ namespace ZALDELIA
 		{
 			if (string.IsNullOrEmpty(id))
 			{
-				string tempString = string.Format("Save {0} ERROR: {1:0.00}", GetType().ToString(), Time.time);
-				Debug.LogWarning(tempString);
+				Debug.LogWarningFormat("Save {0} ERROR: {1:0.00}", GetType().ToString(), Time.time);
 				return true;
 			}
 			return false;

@@ -102,7 +102,7 @@ namespace ZALDELIA
 
 			List<Transform> newShown = new List<Transform>();
 
-			foreach (Transform tempChild in _contentsNull.transform)
+			foreach (Transform tempChild in _contentsNull)
 			{
 				if (IsVisibleInScroll(tempChild))
 				{
@@ -145,9 +145,8 @@ namespace ZALDELIA
 
 		protected bool IsVisibleInScroll(Transform child)
 		{
-			float tempYScreen = RectTransformUtility.WorldToScreenPoint(null, child.transform.position).y;
-			bool result = (tempYScreen > minViewY) && (tempYScreen < Screen.height + maxViewY);
-			return result;
+			float tempYScreen = RectTransformUtility.WorldToScreenPoint(null, child.position).y;
+			return (tempYScreen > minViewY) && (tempYScreen < Screen.height + maxViewY);
 		}
 	}
 }

@@ -40,7 +40,7 @@ namespace ZALDELIA
 
         public void SetSize(int size)
         {
-            nullRow.RectTransform().SetHeight(size);
+            nullRow.SetHeight(size);
         }
 
         public void InitializeConfirm(BasePresenter inPresenter, ConfirmType confirmType, string title, string message, System.Action<object[]> yesAction = null, System.Action<object[]> noAction = null, object yesOverride = null, object noOverride = null)

@@ -105,7 +105,7 @@ namespace ZALDELIA
             this.CanvasGroup().alpha = 1f;
             if (nextFrame != null)
             {
-                nextFrame.CanvasGroup().alpha = 1f;
+                nextFrame.alpha = 1f;
                 nextFrame.transform.localPosition = new Vector3(0f, nextFrame.transform.localPosition.y, nextFrame.transform.localPosition.z);
             }
 
